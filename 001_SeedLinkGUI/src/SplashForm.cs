@@ -1,0 +1,121 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Telerik.WinControls.UI;
+
+namespace SeedLinkGUI
+{
+    internal class SplashForm : ShapedForm
+    {
+        internal static SplashForm Active;
+        /// <summary>
+        /// Stays false until EnableClosing is called, so clicks on the picture are ignored until
+        /// then.
+        /// </summary>
+        private bool canClose = false;
+        public Label lbl_dll { get; private set; }
+        public SplashForm()
+        {
+            InitializeComponent();
+            this.ShowInTaskbar = false;
+            this.ShowIcon = false;
+            PictureBox pic = new PictureBox();
+            pic.Image = global::SeedLinkGUI.Properties.Resources.Nexus_ss;
+            pic.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
+            pic.Dock = DockStyle.Fill;
+            this.Controls.Add(pic);
+            this.StartPosition = FormStartPosition.CenterScreen;
+
+            // The label is added as a child of the picture box so its transparent background shows
+            // the image rather than the form.
+            Label versionLabel = new Label();
+            versionLabel.Text = "v " + Application.ProductVersion;
+            versionLabel.AutoSize = true;
+            versionLabel.TextAlign = ContentAlignment.MiddleCenter;
+            versionLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+
+            versionLabel.BackColor = Color.Transparent;
+            versionLabel.ForeColor = Color.White;
+            versionLabel.Font = new Font("Arial", 12);
+
+            pic.Controls.Add(versionLabel);
+
+            // Centred horizontally; the vertical position is set from the form height minus 7.25
+            // label heights. Sizes come from AutoSize, which is already applied when Text and Font
+            // are set.
+            versionLabel.Location = new Point(pic.Width / 2 - versionLabel.Width / 2, this.Height - (int)((float)versionLabel.Height * 7.25));
+
+
+            lbl_dll = new Label();
+            lbl_dll.Text = "Loading";
+            lbl_dll.AutoSize = true;
+            lbl_dll.TextAlign = ContentAlignment.MiddleCenter;
+            lbl_dll.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+
+            lbl_dll.BackColor = Color.Transparent;
+            lbl_dll.ForeColor = Color.White;
+            lbl_dll.Font = new Font("Arial", 10);
+
+            pic.Controls.Add(lbl_dll);
+
+            // Placed 4 pixels below the version label and centred the same way.
+            lbl_dll.Location = new Point(pic.Width / 2 - lbl_dll.Width / 2, versionLabel.Location.Y + versionLabel.Height + 4);
+
+
+            // The picture fills the form and receives the clicks, so the handler is attached to it
+            // rather than to the form.
+            pic.Click += SplashPictureBox_Click;
+        }
+
+        private void SplashPictureBox_Click(object sender, EventArgs e)
+        {
+            if (canClose)
+            {
+                // Clears the shared reference before closing so later code does not reach a closed
+                // form.
+                Active = null;
+                base.Close();
+            }
+
+        }
+
+        public void EnableClosing()
+        {
+            canClose = true;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // SplashForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(800, 450);
+            this.Name = "SplashForm";
+            this.Text = "SplashForm";
+            this.ResumeLayout(false);
+        }
+
+        private System.ComponentModel.IContainer components;
+
+        #endregion
+
+    }
+}
