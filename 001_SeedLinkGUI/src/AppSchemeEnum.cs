@@ -4,19 +4,6 @@ using System.IO.Ports;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
-using dg.SeedLinkClient;
-using dg.SeedLinkClient.BaseClasses;
-using LiveChartsCore;
-using LiveChartsCore.SkiaSharpView;
-using LiveChartsCore.SkiaSharpView.Painting;
-using LiveChartsCore.SkiaSharpView.Painting.Effects;
-using Newtonsoft.Json;
-using Telerik.WinControls;
-using Telerik.WinControls.Layouts;
-using Telerik.WinControls.UI;
-using Telerik.WinControls.UI.Docking;
-using Telerik.WinControls.UI.Localization;
 
 namespace SeedLinkGUI
 {

@@ -62,9 +62,9 @@ public class DxPropertyGridHelper
     /// The item starts with the getter's current value. The setter is keyed by name, so a second
     /// call with the same name replaces the earlier setter.
     /// </summary>
-    public PropertyStoreItem AddToStore<T>(string name, string displayName, string category, string description, bool readOnly, Func<T> getter, Action<T> setter, object _prop = null)
+    public PropertyStoreItem AddToStore<T>(string name, string displayName, string category, string description, bool readOnly, Func<T> get, Action<T> set, object _prop = null)
     {
-        var value = getter();
+        var value = get();
         var item = new PropertyStoreItem(typeof(T), name, value, description, category, readOnly)
         {
             Label = displayName
@@ -86,7 +86,7 @@ public class DxPropertyGridHelper
         _itemSetters[name] = obj =>
         {
             // The cast throws if the grid hands back a value that is not of type T.
-            setter((T)obj);
+            set((T)obj);
         };
 
         return item;

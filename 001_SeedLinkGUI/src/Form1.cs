@@ -131,7 +131,7 @@ namespace SeedLinkGUI
                 // Where to store log on disk
                 AppLog.Configure(
                                     Path.Combine(dxHelper.Dir_NexusApp(), "Logs", "nexus_app.log"),  // change filename/path if you want
-                  enableFile: BackupSettings.EnableLogging  // default is ON; false if user choose to disable
+                  fileEnabled: BackupSettings.EnableLogging  // default is ON; false if user choose to disable
               );
                 // Mirror log to textBoxConsole (keeps last 500 lines - change as you wish)
                 AppLog.AttachToRadTextBox(textBoxConsole, 500);
@@ -1469,7 +1469,7 @@ namespace SeedLinkGUI
 
         private void toolStripButton2_Click(object sender, EventArgs e)
         {
-            using (var aboutForm = new AboutForm())
+            using (var aboutForm = new SplashForm())
             {
                 aboutForm.ShowDialog(this);
             }
@@ -1615,6 +1615,57 @@ namespace SeedLinkGUI
         }
 
         private string DockLayoutFilePath => Path.Combine(dxHelper.Dir_NexusApp(), "dock-layout.xml");
+
+        /// <summary>
+        /// Builds the dock between the menu and the status strip: the charts document (with the
+        /// loading label until the charts replace it), the Application Log, the Communication Log
+        /// and the statistics tool windows; then joins the dock and View menu handlers and restores
+        /// the saved layout. The window names are the keys of the saved layout.
+        /// </summary>
+        private void InitializeDockLayout()
+        {
+            _radDock = new RadDock { Name = "radDock", Dock = DockStyle.Fill };
+            Controls.Add(_radDock);
+            // Front of the z-order, so it is docked last and fills what the menu and strip leave.
+            _radDock.BringToFront();
+            mainContainer = _radDock.MainDocumentContainer;
+
+            flowLayoutPanelCharts.Controls.Add(labelLoading);
+            flowLayoutPanelCharts.Visible = true;
+            _chartsDocument = new DocumentWindow { Name = "chartsDocument", Text = "Charts" };
+            _chartsDocument.Controls.Add(flowLayoutPanelCharts);
+            _radDock.AddDocument(_chartsDocument);
+
+            textBoxConsole.Dock = DockStyle.Fill;
+            textBoxConsole.Visible = true;
+            _seedlinkLogWindow = new ToolWindow { Name = "seedlinkLogWindow", Text = "Application Log" };
+            _seedlinkLogWindow.Controls.Add(textBoxConsole);
+            _radDock.DockWindow(_seedlinkLogWindow, DockPosition.Bottom);
+
+            richTextBoxConsole.Dock = DockStyle.Fill;
+            richTextBoxConsole.Visible = true;
+            _recordingLogWindow = new ToolWindow { Name = "recordingLogWindow", Text = "Communication Log" };
+            _recordingLogWindow.Controls.Add(richTextBoxConsole);
+            _radDock.DockWindow(_recordingLogWindow, DockPosition.Bottom);
+
+            // The statistics go to SignalStatsDataForm; the designer's own grid stays off screen.
+            signalStats.Visible = false;
+            _statsWindow = SignalStatsDataForm.InitializeActive();
+            _statsWindow.Name = "statsWindow";
+            _radDock.DockWindow(_statsWindow, DockPosition.Right);
+
+            _radDock.DockWindowClosing += RadDock_DockWindowClosing;
+            _radDock.DockStateChanging += RadDock_DockStateChanging;
+            _radDock.DockWindowClosed += RadDock_DockWindowClosed;
+            _radDock.DockStateChanged += RadDock_DockStateChanged;
+            mnuSeedLinkLog.ToggleStateChanged += mnuSeedLinkLog_ToggleStateChanged;
+            mnuRecordingLog.ToggleStateChanged += mnuRecordingLog_ToggleStateChanged;
+            mnuStatistics.ToggleStateChanged += mnuStatistics_ToggleStateChanged;
+
+            HardenChartsDocument();
+            LoadDockLayout();
+            UpdateViewMenuChecks();
+        }
      
 
         /// <summary>Prevent the charts document from being closed/undocked/floated by the user.</summary>
@@ -1738,14 +1789,14 @@ namespace SeedLinkGUI
         // Called whenever you get new stats for a channel
         public void UpdateLiveStats(string station, string channel, LiveChannelStats s)
         {
-            _liveBinder.UpdateChannel(station, channel, s);
+            ((SignalStatsDataForm)_statsWindow).UpdateLiveStats(station, channel, s);
         }
 
         /// <summary>Select the grid row for a station/channel (recorder statistics
         /// double-click -> the NEXUS stats grid).</summary>
         public void FocusChannel(string station, string channel)
         {
-            _liveBinder.FocusChannel(station, channel);
+            ((SignalStatsDataForm)_statsWindow).FocusChannel(station, channel);
         }
 
         // Load Theme Scheme

@@ -106,4 +106,22 @@ namespace SeedLinkGUI
 
     }
 
+    /// <summary>
+    /// String converter for a string property that holds an enum name: its standard values are the
+    /// names of the enum given by the property's StringEnumValuesAttribute, in declaration order.
+    /// </summary>
+    public class EnumStringConverter : System.ComponentModel.StringConverter
+    {
+        public override bool GetStandardValuesSupported(System.ComponentModel.ITypeDescriptorContext context) => true;
+
+        public override bool GetStandardValuesExclusive(System.ComponentModel.ITypeDescriptorContext context) => true;
+
+        public override StandardValuesCollection GetStandardValues(System.ComponentModel.ITypeDescriptorContext context)
+        {
+            // Without the attribute there is no enum to list, so the list is empty.
+            var attr = context?.PropertyDescriptor?.Attributes[typeof(StringEnumValuesAttribute)] as StringEnumValuesAttribute;
+            return new StandardValuesCollection(attr != null ? Enum.GetNames(attr.EnumType) : new string[0]);
+        }
+    }
+
 }
