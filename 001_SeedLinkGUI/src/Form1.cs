@@ -1652,6 +1652,7 @@ namespace SeedLinkGUI
             signalStats.Visible = false;
             _statsWindow = SignalStatsDataForm.InitializeActive();
             _statsWindow.Name = "statsWindow";
+            ((SignalStatsDataForm)_statsWindow).signalStats.Dock = DockStyle.Fill;
             _radDock.DockWindow(_statsWindow, DockPosition.Right);
 
             _radDock.DockWindowClosing += RadDock_DockWindowClosing;

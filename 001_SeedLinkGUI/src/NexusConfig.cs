@@ -853,7 +853,8 @@ namespace SeedLinkGUI
         }
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.Cancel;
+            // Close alone makes ShowDialog return Cancel; setting DialogResult first would raise
+            // FormClosing, and so the unsaved-changes prompt, a second time under Mono.
             Close();
         }
         private void RadPropertyGrid1_EditorRequired(object sender, PropertyGridEditorRequiredEventArgs e)

@@ -165,18 +165,20 @@ namespace SeedLinkGUI
     public static class StreamCheckHelper
     {
         /// <summary>
-        /// Check how many unique channels a SeedLink server sends in 3 seconds.
+        /// Check how many unique channels a SeedLink server sends in 1 second.
         /// </summary>
         /// <param name="ipAddress">IP address of SeedLink server</param>
         /// <param name="stationName">Station name</param>
-        /// <returns>Number of distinct channels seen in 3 seconds</returns>
+        /// <returns>Number of distinct channels seen in 1 second</returns>
         public static async Task<int> CheckChannelCountAsync(string ipAddress, string stationName)
         {
             if (string.IsNullOrWhiteSpace(ipAddress) || string.IsNullOrWhiteSpace(stationName))
                 throw new ArgumentException("IP address and station name must be provided.");
 
-            // Fixed SeedLink port 18000 and a 3-second window, matching the summary above.
-            int channelCount = await StreamChecker.CheckStreamAsync4( ipAddress, stationName, 18000, 3);
+            // Fixed SeedLink port 18000 and a 1-second window. The probe ends only at the first
+            // record read after the window, up to one record interval later, so the window plus
+            // that interval must stay inside the caller's 3 s wait.
+            int channelCount = await StreamChecker.CheckStreamAsync4( ipAddress, stationName, 18000, 1);
             return channelCount;
         }
     }

@@ -246,9 +246,14 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 lastRight = x + size.Width / 2 + 4;
             }
 
-            // Y labels right-aligned left of the plot, skipping overlaps.
+            // Y labels right-aligned left of the plot, skipping overlaps. Auto-fit with DecreaseFont
+            // shrinks the font (down to 5 pt) until the widest label fits left of the plot.
             float lastTop = float.PositiveInfinity;
-            foreach (double v in AxisY.Ticks(ylo, yhi, null))
+            var yTicks = AxisY.Ticks(ylo, yhi, null);
+            while (AxisY.IsLabelAutoFit && (AxisY.LabelAutoFitStyle & LabelAutoFitStyles.DecreaseFont) != 0 && font.Size > 5
+                && yTicks.Any(v => g.MeasureString(AxisY.Label(v, false), font).Width > p.Left - client.Left - 5))
+                font = new Font(font.FontFamily, font.Size - 0.5f);
+            foreach (double v in yTicks)
             {
                 float y = py(v);
                 if (AxisY.MajorTickMark.Enabled) g.DrawLine(Pens.Black, p.Left - 4, y, p.Left, y);

@@ -197,7 +197,7 @@ namespace Telerik.WinControls.UI.Docking
     }
 
     /// <summary>Fills its container; its windows fill it, one in front, with tabs to switch when TabStripVisible.</summary>
-    public class DocumentTabStrip : Control
+    public class DocumentTabStrip : Panel
     {
         private const int TabHeight = 22;
         private readonly List<DockWindow> _order = new List<DockWindow>();

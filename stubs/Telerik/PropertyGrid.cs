@@ -1,7 +1,8 @@
 // Stand-in for Telerik UI for WinForms (Telerik.WinControls.UI.RadPropertyGrid): a toolbar of
 // CommandBar items above a WinForms PropertyGrid that shows the PropertyGridItems of the selected
 // RadPropertyStore (or object). Mono's grid view is reached by reflection for the row under a
-// point, the commit of the in-place text box and the repaint of a value changed from code.
+// point, the commit of the in-place text box, the repaint of a value changed from code and an
+// empty selection.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,7 +16,7 @@ namespace Telerik.WinControls.UI
     public class RadPropertyGrid : RadControl
     {
         private const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
-        private readonly PropertyGrid _grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
+        private readonly InnerGrid _grid = new InnerGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
         private readonly ToolStrip _toolStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Visible = false };
         /// <summary>The rows of the inner grid (Mono's PropertyGridView) with the in-place editor as its first child.</summary>
         private readonly Control _view;
@@ -27,6 +28,7 @@ namespace Telerik.WinControls.UI
 
         public RadPropertyGrid()
         {
+            _grid.Rebuilding = Rebuild;
             Controls.Add(_grid);
             Controls.Add(_toolStrip);
             _grid.SelectedGridItemChanged += OnInnerSelectionChanged;
@@ -103,11 +105,21 @@ namespace Telerik.WinControls.UI
                     foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(value))
                         AddItem(new PropertyGridItem(this, null, null, pd));
                 }
-                _grid.SelectedObject = value == null ? null : new ItemsView(this);
+                // The inner grid selects its first row; a new object starts with none, quietly.
+                _quiet++;
+                try
+                {
+                    _grid.SelectedObject = value == null ? null : new ItemsView(this);
+                    SelectedGridItem = null;
+                }
+                finally
+                {
+                    _quiet--;
+                }
             }
         }
 
-        /// <summary>The selected row: a PropertyGridItem, or a PropertyGridGroupItem for a category row.</summary>
+        /// <summary>The selected row: a PropertyGridItem, a PropertyGridGroupItem for a category row, or null for none.</summary>
         [Browsable(false)]
         public PropertyGridItemBase SelectedGridItem
         {
@@ -117,6 +129,8 @@ namespace Telerik.WinControls.UI
                 var gridItem = Find(value);
                 if (gridItem != null)
                     _grid.SelectedGridItem = gridItem;
+                else if (value == null && _grid.SelectedGridItem != null)
+                    typeof(PropertyGrid).GetMethod("SelectItemCore", Hidden)?.Invoke(_grid, new object[] { _grid.SelectedGridItem, null });
             }
         }
 
@@ -172,7 +186,8 @@ namespace Telerik.WinControls.UI
 
         /// <summary>
         /// The path of every edit: PropertyValidating first (Cancel keeps the old value and shows the
-        /// item's ErrorMessage), then the value is set and PropertyValueChanged, Edited and ValueChanged follow.
+        /// item's ErrorMessage), then text the grid could not convert is converted (failing as the grid's
+        /// own error), the value is set and PropertyValueChanged, Edited and ValueChanged follow.
         /// </summary>
         internal void EditItem(PropertyGridItem item, object newValue)
         {
@@ -184,6 +199,8 @@ namespace Telerik.WinControls.UI
                     MessageBox.Show(FindForm(), item.ErrorMessage, item.Label, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
+            if (newValue is string text && item.PropertyType != typeof(string))
+                newValue = item.Descriptor.BaseConverter.ConvertFromString(text);
             item.OriginalValue = item.Value;
             item.Value = newValue;
             PropertyValueChanged?.Invoke(this, new PropertyGridItemValueChangedEventArgs(item));
@@ -358,6 +375,23 @@ namespace Telerik.WinControls.UI
                 button.MouseEnter += (s, e) => Sync();
                 button.Click += (s, e) => element.PerformClick();
                 _toolStrip.Items.Add(button);
+            }
+        }
+
+        /// <summary>
+        /// Mono's grid rebuilds its rows when it is disabled or enabled (as while a dialog is open
+        /// over its form); Rebuilding keeps expansion and selection across that.
+        /// </summary>
+        private sealed class InnerGrid : PropertyGrid
+        {
+            public Action<Action> Rebuilding;
+
+            protected override void OnEnabledChanged(EventArgs e)
+            {
+                if (Rebuilding == null)
+                    base.OnEnabledChanged(e);
+                else
+                    Rebuilding(() => base.OnEnabledChanged(e));
             }
         }
 

@@ -192,14 +192,7 @@ namespace Telerik.WinControls.UI
         public override string Category => Item.Category ?? base.Category;
         public override string Description => Item.Description;
 
-        public override TypeConverter Converter
-        {
-            get
-            {
-                var c = base.Converter;
-                return c.GetPropertiesSupported() ? new ChildConverter(c, Item) : c;
-            }
-        }
+        public override TypeConverter Converter => new ItemConverter(base.Converter, Item);
 
         public override object GetValue(object component) => Item.Value;
 
@@ -218,13 +211,16 @@ namespace Telerik.WinControls.UI
         public override bool ShouldSerializeValue(object component) => false;
     }
 
-    /// <summary>The converter of an expandable value: its sub-properties become sub-items.</summary>
-    internal sealed class ChildConverter : TypeConverter
+    /// <summary>
+    /// The converter the inner grid uses: an expandable value's sub-properties become sub-items, and
+    /// text that does not convert reaches PropertyValidating as typed (EditItem converts it after).
+    /// </summary>
+    internal sealed class ItemConverter : TypeConverter
     {
         private readonly TypeConverter _inner;
         private readonly PropertyGridItem _item;
 
-        public ChildConverter(TypeConverter inner, PropertyGridItem item)
+        public ItemConverter(TypeConverter inner, PropertyGridItem item)
         {
             _inner = inner;
             _item = item;
@@ -232,10 +228,18 @@ namespace Telerik.WinControls.UI
 
         public override bool CanConvertFrom(ITypeDescriptorContext c, Type t) => _inner.CanConvertFrom(c, t);
         public override bool CanConvertTo(ITypeDescriptorContext c, Type t) => _inner.CanConvertTo(c, t);
-        public override object ConvertFrom(ITypeDescriptorContext c, System.Globalization.CultureInfo ci, object v) => _inner.ConvertFrom(c, ci, v);
         public override object ConvertTo(ITypeDescriptorContext c, System.Globalization.CultureInfo ci, object v, Type t) => _inner.ConvertTo(c, ci, v, t);
-        public override bool GetPropertiesSupported(ITypeDescriptorContext c) => true;
+        public override bool GetPropertiesSupported(ITypeDescriptorContext c) => _inner.GetPropertiesSupported(c);
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext c, object v, Attribute[] a) => _item.BuildChildren(_inner);
+        public override bool GetStandardValuesSupported(ITypeDescriptorContext c) => _inner.GetStandardValuesSupported(c);
+        public override bool GetStandardValuesExclusive(ITypeDescriptorContext c) => _inner.GetStandardValuesExclusive(c);
+        public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext c) => _inner.GetStandardValues(c);
+
+        public override object ConvertFrom(ITypeDescriptorContext c, System.Globalization.CultureInfo ci, object v)
+        {
+            try { return _inner.ConvertFrom(c, ci, v); }
+            catch (Exception) when (v is string) { return v; }
+        }
     }
 
     /// <summary>The "..." button of an item whose EditorRequired handler chose a browse editor.</summary>

@@ -153,6 +153,50 @@ namespace SeedLinkGUI.Tests
             return answer;
         }
 
+        /// <summary>
+        /// Calls open, which shows a modal T (any form not open before), and runs the body once inside
+        /// that dialog's modal loop. A failing body closes the dialog (answering its prompt Yes) and
+        /// is rethrown after open returns.
+        /// </summary>
+        public static void Within<T>(Action open, Action<T> body) where T : Form
+        {
+            Exception error = null;
+            var known = Application.OpenForms.Cast<Form>().ToList();
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !known.Contains(f));
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                try { body(dialog); }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    Answer("Yes", Application.OpenForms.Cast<Form>().ToArray());
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            open();
+            timer.Stop();
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
+        /// <summary>
+        /// Runs the action and answers the dialog it opens (over every form open now) with the
+        /// button; returns what the dialog showed, or null when none opened.
+        /// </summary>
+        public static string Answered(string button, Action act)
+        {
+            var answer = Answer(button, Application.OpenForms.Cast<Form>().ToArray());
+            act();
+            Pump(() => answer.Seen != null, 0.5);
+            answer.Timer.Stop();
+            return answer.Seen;
+        }
+
         public sealed class DialogAnswer
         {
             public string Seen;
