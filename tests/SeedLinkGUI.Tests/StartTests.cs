@@ -46,17 +46,31 @@ namespace SeedLinkGUI.Tests
         }
 
         [Fact]
-        public void LicenceCheckRefusesAndExits()
+        public void LicenceIsRefusedAtStartAndOnUnregister()
         {
             Gui.Run(() =>
             {
                 Gui.Settings(NoStations, Defaults);
                 var form = Gui.StartForm();
+                var unregister = Gui.Get<RadMenuItem>(form, "mnuUnregister");
+                // Answered No, Help > Unregister leaves the program running.
+                Assert.Contains("unregister this copy", Gui.Answered("No", unregister.PerformClick));
+                Assert.True(form.Visible);
+                // Answered Yes, it shows the registration, which refuses, and the program exits.
+                var yes = Gui.Answer("Yes", form);
+                Gui.DialogAnswer close = null;
+                yes.Timer.Tick += (s, e) => { if (yes.Seen != null && close == null) close = Gui.Answer("Close", form); };
+                unregister.PerformClick();
+                Gui.Pump(() => !form.Visible, 5);
+                Assert.Contains("Registration refused", close.Seen);
+                Assert.False(form.Visible);
+                form.Dispose();
+
+                // The check Program's start runs when the window is shown refuses the same way.
+                form = Gui.StartForm();
                 var answer = Gui.Answer("Close", form);
-                // The handler Program's start runs when the window is shown.
                 Gui.Call(form, "Form1_Shown", form, EventArgs.Empty);
                 Gui.Pump(() => !form.Visible, 5);
-
                 Assert.Contains("Registration refused", answer.Seen);
                 Assert.Null(TLLIntegration.tlli.MyLicense);
                 Assert.False(form.Visible);
