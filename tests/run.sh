@@ -8,7 +8,6 @@ packages="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //
 runner="${packages%/}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 # Settings, logs and recordings of the program under test go to a folder of their own.
 export XDG_CONFIG_HOME="$(mktemp -d)"
-export MONO_IOMAP=all
 log="$XDG_CONFIG_HOME/xunit.log"
 set +e
 xvfb-run -a -s "-screen 0 1600x1000x24" mono "$runner" tests/*/bin/Release/net48/*.Tests.dll -parallel none -noshadow 2>&1 | tee "$log"

@@ -96,7 +96,7 @@ namespace SeedLinkGUI.Tests
                     mnuStatistics.PerformClick();
                     Assert.Equal(DockState.Docked, stats.DockState);
 
-                    // Closing the window from its own caption unchecks its menu item.
+                    // Hiding the window outside the menu unchecks its menu item too.
                     appLog.Hide();
                     Assert.False(mnuAppLog.IsChecked);
                     form.Close();
