@@ -147,6 +147,7 @@ namespace Telerik.WinControls.UI.Docking
 
         public ToolWindow()
         {
+            CloseAction = DockWindowCloseAction.Hide;
             Padding = new Padding(0, CaptionHeight, 0, 0);
             SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
         }

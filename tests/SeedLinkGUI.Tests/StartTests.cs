@@ -99,6 +99,18 @@ namespace SeedLinkGUI.Tests
                     // Hiding the window outside the menu unchecks its menu item too.
                     appLog.Hide();
                     Assert.False(mnuAppLog.IsChecked);
+
+                    // A log window closed with its caption X comes back from the View menu.
+                    var commLog = Gui.Get<DockWindow>(form, "_recordingLogWindow");
+                    var mnuCommLog = Gui.Get<RadMenuItem>(form, "mnuRecordingLog");
+                    Gui.Call(commLog, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, commLog.Width - 10, 10, 0));
+                    Assert.Equal(DockState.Hidden, commLog.DockState);
+                    Assert.False(mnuCommLog.IsChecked);
+                    mnuCommLog.PerformClick();
+                    Assert.Equal(DockState.Docked, commLog.DockState);
+                    Assert.True(commLog.Visible && commLog.FindForm() == form);
+                    // Closed again, it is saved as hidden and stays hidden after a restart.
+                    Gui.Call(commLog, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, commLog.Width - 10, 10, 0));
                     form.Close();
                 }
                 Assert.True(File.Exists(Path.Combine(Gui.NexusDir, "dock-layout.xml")));
@@ -107,7 +119,13 @@ namespace SeedLinkGUI.Tests
                 {
                     Assert.Equal(DockState.Hidden, Gui.Get<DockWindow>(form, "_seedlinkLogWindow").DockState);
                     Assert.False(Gui.Get<RadMenuItem>(form, "mnuSeedLinkLog").IsChecked);
-                    Assert.True(Gui.Get<RadMenuItem>(form, "mnuRecordingLog").IsChecked);
+                    Assert.True(Gui.Get<RadMenuItem>(form, "mnuStatistics").IsChecked);
+                    var commLog = Gui.Get<DockWindow>(form, "_recordingLogWindow");
+                    var mnuCommLog = Gui.Get<RadMenuItem>(form, "mnuRecordingLog");
+                    Assert.Equal(DockState.Hidden, commLog.DockState);
+                    Assert.False(mnuCommLog.IsChecked);
+                    mnuCommLog.PerformClick();
+                    Assert.Equal(DockState.Docked, commLog.DockState);
                     form.Close();
                 }
             });
