@@ -103,14 +103,16 @@ namespace SeedLinkGUI.Tests
                     // A log window closed with its caption X comes back from the View menu.
                     var commLog = Gui.Get<DockWindow>(form, "_recordingLogWindow");
                     var mnuCommLog = Gui.Get<RadMenuItem>(form, "mnuRecordingLog");
-                    Gui.Call(commLog, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, commLog.Width - 10, 10, 0));
+                    // A left press on the caption's close box, as the X is clicked.
+                    void CloseWithX() => Gui.Call(commLog, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, commLog.Width - 10, 10, 0));
+                    CloseWithX();
                     Assert.Equal(DockState.Hidden, commLog.DockState);
                     Assert.False(mnuCommLog.IsChecked);
                     mnuCommLog.PerformClick();
                     Assert.Equal(DockState.Docked, commLog.DockState);
                     Assert.True(commLog.Visible && commLog.FindForm() == form);
                     // Closed again, it is saved as hidden and stays hidden after a restart.
-                    Gui.Call(commLog, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, commLog.Width - 10, 10, 0));
+                    CloseWithX();
                     form.Close();
                 }
                 Assert.True(File.Exists(Path.Combine(Gui.NexusDir, "dock-layout.xml")));
