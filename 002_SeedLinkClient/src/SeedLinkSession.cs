@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
@@ -78,6 +79,9 @@ namespace SeedLinkClient
         {
             try
             {
+                // The client of an earlier attempt (rejected or timed out) is closed before the
+                // next one replaces it.
+                _client?.Close();
                 _client = new TcpClient();
                 await _client.ConnectAsync(host, port);
                 _stream = _client.GetStream();
@@ -107,11 +111,7 @@ namespace SeedLinkClient
                         // Static and shared by every session, keyed by station. The newest raw
                         // JSON replaces the older one, and a failed fetch leaves the previous
                         // entry in place.
-                        if (dxmRawByStation.ContainsKey(station))
-                        {
-                            dxmRawByStation.Remove(station);
-                        }
-                        dxmRawByStation.Add(station, json);
+                        dxmRawByStation[station] = json;
 
                         OnStatusMessage($"Loaded DXM: Sensor Id={_dxmMeta.Id}, Channels={_dxmMeta.TotalChannels}");
 
@@ -420,6 +420,9 @@ namespace SeedLinkClient
             }
         }
 
-        public static Dictionary<string,string> dxmRawByStation = new Dictionary<string,string>();
+        /// <summary>
+        /// Written by every session's thread and read on the UI thread.
+        /// </summary>
+        public static ConcurrentDictionary<string,string> dxmRawByStation = new ConcurrentDictionary<string,string>();
     }
 }

@@ -92,7 +92,7 @@ namespace SeedLinkClient.Tests
         }
 
         [Fact]
-        public async Task WrongGreetingFails()
+        public async Task WrongGreetingFailsAndTheNextAttemptClosesItsConnection()
         {
             var server = new TcpListener(IPAddress.Loopback, 0);
             server.Start();
@@ -105,8 +105,16 @@ namespace SeedLinkClient.Tests
             try
             {
                 var session = new SeedLinkSession();
-                Assert.False(await session.ConnectAndHandshakeAsync("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port,
-                    FreePort().ToString(), "SES3", "AA", new string[0]));
+                int port = ((IPEndPoint)server.LocalEndpoint).Port;
+                Assert.False(await session.ConnectAndHandshakeAsync("127.0.0.1", port, FreePort().ToString(), "SES3", "AA", new string[0]));
+
+                // Start's next attempt closes the refused connection before it opens another.
+                var retry = session.ConnectAndHandshakeAsync("127.0.0.1", port, FreePort().ToString(), "SES3", "AA", new string[0]);
+                var first = (await accepted).GetStream();
+                first.ReadTimeout = 5000;
+                while (first.Read(new byte[64], 0, 64) > 0) { }
+                session.Stop();
+                Assert.False(await retry);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -20,7 +21,8 @@ namespace SeedLinkClient.MiniSEED
 
     public static class MiniSeedDecoder
     {
-        private static readonly Dictionary<string, bool> _sessionStarted = new Dictionary<string, bool>();
+        // Shared by the sessions, each decoding on its own thread.
+        private static readonly ConcurrentDictionary<string, bool> _sessionStarted = new ConcurrentDictionary<string, bool>();
 
         public static SeedRecord Decode(byte[] miniSeedBlock)
         {
