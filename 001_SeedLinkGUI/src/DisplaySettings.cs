@@ -106,12 +106,13 @@ namespace SeedLinkGUI
             if (string.IsNullOrEmpty(station)) return;
 
             var toRemove = new List<string>();
-            // Prefix matching also catches stations whose names merely start with this station's
-            // name plus "_", for example "AB" also matches "AB_X_C01".
+            // Only keys with no further "_" after the prefix are this station's, so "AB" leaves the
+            // colours of station "AB_X" ("AB_X_C01") alone.
             string prefix = station + "_";
             foreach (var kv in _colors)
             {
                 if (kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
+                    && kv.Key.IndexOf('_', prefix.Length) < 0
                     && !keep.Contains(kv.Key))
                 {
                     toRemove.Add(kv.Key);
@@ -133,7 +134,8 @@ namespace SeedLinkGUI
             string prefix = station + "_";
             foreach (var kv in _colors)
             {
-                if (kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                if (kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
+                    && kv.Key.IndexOf('_', prefix.Length) < 0)
                     toRemove.Add(kv.Key);
             }
             for (int i = 0; i < toRemove.Count; i++)

@@ -96,8 +96,11 @@ namespace SeedLinkGUI
         readonly ConcurrentDictionary<string, bool> _recStateByStation =
             new ConcurrentDictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
-        readonly Dictionary<string, double> _scaleFactors = new();
-        readonly Dictionary<string, double> _offsets = new();
+        /// <summary>
+        /// Written by every session's thread and read on the UI thread.
+        /// </summary>
+        readonly ConcurrentDictionary<string, double> _scaleFactors = new();
+        readonly ConcurrentDictionary<string, double> _offsets = new();
 
         private volatile bool _clientDesired = true;
 
@@ -264,6 +267,8 @@ namespace SeedLinkGUI
 
             // Clear UI
             flowLayoutPanelCharts.Controls.Clear();
+            foreach (var chart in charts.Values)
+                chart.Dispose();
             charts.Clear();
             buffers.Clear();
 
@@ -302,6 +307,7 @@ namespace SeedLinkGUI
 
         private void StartChannelReconciler()
         {
+            StopChannelReconciler();
             _channelReconciler = new System.Windows.Forms.Timer();
             _channelReconciler.Interval = 5000; // check every 5 seconds
             _channelReconciler.Tick += ChannelReconciler_Tick;
@@ -619,6 +625,8 @@ namespace SeedLinkGUI
         private void CreateChartsForStreams()
         {
             flowLayoutPanelCharts.Controls.Clear();
+            foreach (var chart in charts.Values)
+                chart.Dispose();
             charts.Clear();
             buffers.Clear();
             foreach (var stream in StreamManager.Streams)
@@ -836,7 +844,6 @@ namespace SeedLinkGUI
                 var area0 = chart0.ChartAreas[0];
                 area0.AxisX.Minimum = double.NaN;
                 area0.AxisX.Maximum = double.NaN;
-                return;
             }
 
             // ---------------------------
@@ -1087,8 +1094,11 @@ namespace SeedLinkGUI
             double pad = (max - min) * 0.05;
             if (pad == 0) pad = 1;
 
-            chartArea.AxisY.Minimum = min - pad;
-            chartArea.AxisY.Maximum = max + pad;
+            if (pcount > 0)
+            {
+                chartArea.AxisY.Minimum = min - pad;
+                chartArea.AxisY.Maximum = max + pad;
+            }
 
 
             // ---------------------------
@@ -1127,7 +1137,8 @@ namespace SeedLinkGUI
             // ---------------------------
             // 8. Save to MSEED file + record redundancy
             // ---------------------------
-            var currentSession = sessions[stream];
+            // A record queued before Stop is handled after its session was removed.
+            sessions.TryGetValue(stream, out var currentSession);
 
             // If recording was turned off, close files for all stations...
             if (!BackupSettings.Enabled && IsRecordingForStation(stationKey))
@@ -1234,7 +1245,7 @@ namespace SeedLinkGUI
                     {
                         AppLog.Info("Writing to file " + fullPath);
 
-                        if (currentSession.DxmMeta != null)
+                        if (currentSession?.DxmMeta != null)
                         {
                             // Build DXM filename (same base as MiniSEED but with .dxm extension)
                             string dxmFileName = Path.ChangeExtension(fileName, ".dxm");
@@ -1272,7 +1283,7 @@ namespace SeedLinkGUI
                     // ============================================================
                     // COMBINED FILE MODE (Combined = true)
                     // Bucket samples per split interval
-                    // Write a file only when ALL enabled channels are collected.
+                    // Write a file only when ALL enabled channels still delivering are collected.
                     // ============================================================
                     var bkey = new BucketKey(stream.StationName, bucketStartUtc);
 
@@ -1292,8 +1303,11 @@ namespace SeedLinkGUI
                     chList.Add(record.RawBytes);
                     bucket.Seen.Add(record.Channel);
 
-                    // Count how many channels we EXPECT to record
-                    int expected = StaChan.Channels.Count(c => c.Record);
+                    // Count how many channels we EXPECT to record. A channel that has stopped
+                    // delivering (nothing for StaleThreshold) is not waited for, so the bucket of
+                    // the others still completes.
+                    int expected = StaChan.Channels.Count(c => c.Record &&
+                        !(_lastSeen.TryGetValue(station + "_" + c.ChannelName, out var seen) && DateTime.UtcNow - seen > StaleThreshold));
 
                     // Not all channels have arrived yet -> don't write file yet.
                     if (bucket.Seen.Count < expected)
@@ -1313,7 +1327,7 @@ namespace SeedLinkGUI
                     {
                         AppLog.Info("Writing to file " + fpath);
 
-                        if (currentSession.DxmMeta != null)
+                        if (currentSession?.DxmMeta != null)
                         {
                             // Build DXM filename (same base as MiniSEED but with .dxm extension)
                             string dxmFileName = Path.ChangeExtension(file, ".dxm");

@@ -127,9 +127,10 @@ namespace SeedLinkGUI
             {
                 var cat = Category(station, channel);
                 // The match is on the category text and the "SPS" label, so both must stay in step
-                // with Category and the label passed to AddToStore.
+                // with Category and the label passed to AddToStore. The category ignores case, as
+                // the map's keys do.
                 var first = _grid.Items.OfType<PropertyGridItem>().FirstOrDefault(i =>
-                    i.Category == cat && i.Label == "SPS");
+                    string.Equals(i.Category, cat, StringComparison.OrdinalIgnoreCase) && i.Label == "SPS");
                 // If the channel has no rows yet, nothing happens; selection changes only once
                 // UpdateChannel has created them.
                 if (first != null) _grid.SelectedGridItem = first;

@@ -89,9 +89,8 @@ namespace SeedLinkGUI
             RadPageViewStripElement strip = (RadPageViewStripElement)this.nexusPages.ViewElement;
             // Pages cannot be closed from their tabs.
             strip.ShowItemCloseButton = false;
-            // StripViewButtons.None is zero, so its complement sets every flag and shows all strip
-            // buttons.
-            strip.StripButtons = ~StripViewButtons.None;
+            // Every strip button but Close, so no page can be closed from the strip either.
+            strip.StripButtons = ~StripViewButtons.Close;
         }
         private void initGrids()
         {
@@ -264,7 +263,7 @@ namespace SeedLinkGUI
                 "Application Scheme",
                 category,
                 "Choose graph scheme in the app. Available: white, gray or black.",
-                readOnly: true,
+                readOnly: false,
                 get: () => ListBoxHelper<AppSchemeEnum>.ParseEnumOrDefault(_cfgBackUp.AppScheme),
                 set: enumVal => _cfgBackUp.AppScheme = enumVal.ToString()
             );
@@ -911,9 +910,10 @@ namespace SeedLinkGUI
                     bool nameChanged = !string.Equals(stream.StationName, newStream.StationName, StringComparison.Ordinal);
                     bool ipChanged = !string.Equals(stream.IpAddress, newStream.IpAddress, StringComparison.Ordinal);
                     bool chCountChanged = stream.ChannelCount != newStream.ChannelCount;
+                    bool metaPortChanged = !string.Equals(stream.MetaPort, newStream.MetaPort, StringComparison.Ordinal);
 
-                    // Only a change to name, IP or channel count is copied back; otherwise the
-                    // listed stream is left as it was.
+                    // A change to name, IP or channel count is copied back here, and a change to
+                    // the meta port alone below; otherwise the listed stream is left as it was.
                     if (nameChanged || ipChanged || chCountChanged)
                     {
                         // The backup entry is removed under the old name before CopyFrom can
@@ -933,6 +933,14 @@ namespace SeedLinkGUI
                         reCreateBackupEntry(newStream.StationName, newStream.ChannelCount);
 
                         // The rebind clears _dirty, so the flag is set again afterwards.
+                        BindStreamsToPropertyGrid(gridPrint, _helper);
+                        _dirty = true;
+                        _mainForm.StreamsChanged = true;
+                    }
+                    else if (metaPortChanged)
+                    {
+                        // The recording entry is kept, since the station and its channels are the same.
+                        _cfgStreams[gSelectedStationIndex].CopyFrom(newStream);
                         BindStreamsToPropertyGrid(gridPrint, _helper);
                         _dirty = true;
                         _mainForm.StreamsChanged = true;

@@ -60,9 +60,10 @@ namespace SeedLinkGUI
                         await ReadExactAsync(stream, record512, 0, 512);
 
                         // Extract exponent and channel name from the record
-                        int blockette1000_exp = record512[30];
-                        // Byte 30 holds the power-of-two record length exponent; e.g. 9 gives 512
+                        // Bytes 46-47 give the offset of the first blockette, blockette 1000, whose
+                        // byte 6 holds the power-of-two record length exponent; e.g. 9 gives 512
                         // and nothing is skipped, while 12 gives 4096, so 3584 bytes are skipped.
+                        int blockette1000_exp = record512[((record512[46] << 8) | record512[47]) + 6];
                         int fullRecordSize = 1 << blockette1000_exp;
 
                         // Takes the 3 bytes at offset 15 as the channel code; trimming drops
@@ -108,7 +109,7 @@ namespace SeedLinkGUI
             var buf = new byte[1];
             while (true)
             {
-                int n = await s.ReadAsync(buf, 0, 1);
+                int n = await ReadWithTimeoutAsync(s, buf, 0, 1);
                 if (n == 0) return null;
                 byte c = buf[0];
                 if (c == (byte)'\n') break;
@@ -137,13 +138,24 @@ namespace SeedLinkGUI
             int read = 0;
             while (read < cnt)
             {
-                int n = await s.ReadAsync(buf, off + read, cnt - read);
+                int n = await ReadWithTimeoutAsync(s, buf, off + read, cnt - read);
                 if (n <= 0) throw new EndOfStreamException("Premature EOF");
                 read += n;
             }
         }
 
-        
+        /// <summary>
+        /// ReadAsync does not honour the stream's ReadTimeout, so the read is raced against it; an
+        /// overdue read fails as a timed-out synchronous read would.
+        /// </summary>
+        static async Task<int> ReadWithTimeoutAsync(Stream s, byte[] buf, int off, int cnt)
+        {
+            var read = s.ReadAsync(buf, off, cnt);
+            if (await Task.WhenAny(read, Task.Delay(s.ReadTimeout)) != read)
+                throw new IOException("No data within the read timeout.");
+            return await read;
+        }
+
         /// <summary>
         /// Discards cnt bytes through a 4096-byte buffer, reading at most what is still owed each
         /// time.
@@ -154,7 +166,7 @@ namespace SeedLinkGUI
             while (cnt > 0)
             {
                 int toRead = Math.Min(tmp.Length, cnt);
-                int n = await s.ReadAsync(tmp, 0, toRead);
+                int n = await ReadWithTimeoutAsync(s, tmp, 0, toRead);
                 if (n <= 0) throw new EndOfStreamException("Premature EOF");
                 cnt -= n;
             }

@@ -21,8 +21,8 @@ namespace SeedLinkGUI
     }
 
     /// <summary>
-    /// Maps enum names to positions and values to names. The static constructor runs once for each
-    /// TEnum.
+    /// Maps enum names to positions and positions to names. The static constructor runs once for
+    /// each TEnum.
     /// </summary>
     public static class ListBoxHelper<TEnum> where TEnum : struct
     {
@@ -32,18 +32,14 @@ namespace SeedLinkGUI
 
         static ListBoxHelper()
         {
-            // The index is the position of the name, not the enum value, so this only matches
-            // IndexToString when the values run 0, 1, 2 and so on.
+            // The index is the position of the name, not the enum value, in both maps.
             StringToIndex = Enum.GetNames(typeof(TEnum))
                 .Select((name, index) => new { name, index })
                 .ToDictionary(x => x.name, x => x.index);
 
-            // Cast<int> throws if TEnum's underlying type is not int. Duplicate values throw in
-            // ToDictionary.
-            IndexToString = Enum.GetValues(typeof(TEnum))
-                .Cast<int>()
-                .Select(value => new { value, name = Enum.GetName(typeof(TEnum), value) })
-                .ToDictionary(x => x.value, x => x.name);
+            IndexToString = Enum.GetNames(typeof(TEnum))
+                .Select((name, index) => new { name, index })
+                .ToDictionary(x => x.index, x => x.name);
 
             // The first field marked DefaultEnumValue is used. If none is marked this is null, and
             // GetDefaultIndex then throws because TryGetValue does not accept a null key.

@@ -79,10 +79,9 @@ namespace SeedLinkGUI.Tests
                 var chart = Live.Charts(form)["RP01_C01"];
                 chart.Width = 200;
 
-                // The first record at a rate only starts the buffer.
+                // The first record at a rate starts the buffer with its samples.
                 form.HandleIncomingRecord(stream, Rec("RP01", "C01", T, 100));
-                Assert.Empty(buffer);
-                form.HandleIncomingRecord(stream, Rec("RP01", "C01", T, 100));
+                Assert.Equal(100, buffer.Count);
                 // A record starting within the buffer follows its last sample; a later one keeps its gap.
                 form.HandleIncomingRecord(stream, Rec("RP01", "C01", T.AddSeconds(0.5), 100, 100));
                 form.HandleIncomingRecord(stream, Rec("RP01", "C01", T.AddSeconds(5), 100, 200));
@@ -108,7 +107,7 @@ namespace SeedLinkGUI.Tests
                 // Axis bands by the seconds in the window: 1 s up to 20, 10 s, 1 min past 200, 2 min past 1200.
                 var axis = Live.Charts(form)["RP01_C02"].ChartAreas[0].AxisX;
                 var bands = new List<string>();
-                for (int s = 0; s <= 1201; s++)
+                for (int s = 1; s <= 1201; s++)
                 {
                     form.HandleIncomingRecord(stream, Rec("RP01", "C02", T.AddSeconds(s), 10));
                     if (s == 20 || s == 21 || s == 201 || s == 1201)
@@ -134,17 +133,21 @@ namespace SeedLinkGUI.Tests
                     form.HandleIncomingRecord(stream, r);
                     return r;
                 };
-                foreach (var ch in new[] { "C01", "C02", "C03" })
-                    feed(ch, t1.AddSeconds(-1));
-
                 // Combined: the bucket is written once every channel to record has come, C02 left out.
-                var c01 = feed("C01", t1);
-                Assert.Empty(files());
-                feed("C02", t1);
-                var c03 = feed("C03", t1);
                 string allCh = Path.Combine("RR01", "20240301", "RR01_AllCh_20240301_2345-0000.mseed");
+                Func<byte[]> written = () => File.ReadAllBytes(Path.Combine(rec, allCh));
+                var c01 = feed("C01", t1);
+                feed("C02", t1);
+                Assert.Empty(files());
+                var c03 = feed("C03", t1);
                 Assert.Equal(new[] { allCh }, files());
-                Assert.Equal(c01.RawBytes.Concat(c03.RawBytes), File.ReadAllBytes(Path.Combine(rec, allCh)));
+                var expected = c01.RawBytes.Concat(c03.RawBytes).ToArray();
+                Assert.Equal(expected, written());
+
+                // A channel that has stopped delivering (C03, nothing for 13 s) is not waited for.
+                Gui.Get<Dictionary<string, DateTime>>(form, "_lastSeen")["RR01_C03"] = DateTime.UtcNow.AddSeconds(-13);
+                c01 = feed("C01", t1.AddSeconds(1));
+                Assert.Equal(expected.Concat(c01.RawBytes), written());
 
                 // Per channel: each record at once to its channel's file, named by its 15-minute bucket.
                 BackupSettings.Stations[0].Combined = false;

@@ -66,22 +66,36 @@ namespace SeedLinkGUI.Tests
         [Fact]
         public void ProbeSetsCountsSavesAndLogsKeepsSilentAndZero()
         {
-            // ST03's server accepts and never answers; ST04's sends records without a channel code.
-            var silent = new TcpListener(IPAddress.Parse("127.0.0.3"), 18000);
-            silent.Start();
-            var blank = Live.BlankChannelServer("127.0.0.4");
+            // ST03 (on the device, with no channels) takes the handshake and sends nothing; ST04's
+            // server sends records without a channel code; ST05's sends 4096-byte records of 3000
+            // samples, C01 and C02 in turn.
+            var blank = Live.RecordServer("127.0.0.4", i => SeedLinkDevice.BuildRecord("ST04", "", DateTime.UtcNow, 100, new int[100]));
+            var long4096 = Live.RecordServer("127.0.0.6", i =>
+            {
+                var r = SeedLinkDevice.BuildRecord("ST05", "C0" + (1 + i % 2), DateTime.UtcNow, 100, new int[100]);
+                Array.Resize(ref r, 4096);
+                r[30] = 3000 >> 8;
+                r[31] = 3000 & 0xFF;
+                r[54] = 12;
+                return r;
+            });
             try
             {
-                Live.Run(device => Gui.Settings(
-                    "[{\"StationName\":\"ST01\",\"IpAddress\":\"127.0.0.1\",\"MetaPort\":\"" + device.MetaPort + "\",\"ChannelCount\":2}," +
-                    " {\"StationName\":\"ST02\",\"IpAddress\":\"127.0.0.1\",\"MetaPort\":\"" + device.MetaPort + "\",\"ChannelCount\":5}," +
-                    " {\"StationName\":\"ST03\",\"IpAddress\":\"127.0.0.3\",\"MetaPort\":\"1\",\"ChannelCount\":4}," +
-                    " {\"StationName\":\"ST04\",\"IpAddress\":\"127.0.0.4\",\"MetaPort\":\"1\",\"ChannelCount\":1}]",
-                    "{\"Enabled\":false,\"BackupPath\":\"\",\"Stations\":[{\"StationName\":\"ST01\",\"Combined\":true,\"Channels\":" +
-                    "[{\"ChannelName\":\"C01\",\"Record\":true},{\"ChannelName\":\"C02\",\"Record\":false}]}]}"),
+                Live.Run(device =>
+                {
+                    device.Stations["ST03"] = 0;
+                    Gui.Settings(
+                        "[{\"StationName\":\"ST01\",\"IpAddress\":\"127.0.0.1\",\"MetaPort\":\"" + device.MetaPort + "\",\"ChannelCount\":2}," +
+                        " {\"StationName\":\"ST02\",\"IpAddress\":\"127.0.0.1\",\"MetaPort\":\"" + device.MetaPort + "\",\"ChannelCount\":5}," +
+                        " {\"StationName\":\"ST03\",\"IpAddress\":\"127.0.0.1\",\"MetaPort\":\"1\",\"ChannelCount\":4}," +
+                        " {\"StationName\":\"ST04\",\"IpAddress\":\"127.0.0.4\",\"MetaPort\":\"1\",\"ChannelCount\":1}," +
+                        " {\"StationName\":\"ST05\",\"IpAddress\":\"127.0.0.6\",\"MetaPort\":\"1\",\"ChannelCount\":1}]",
+                        "{\"Enabled\":false,\"BackupPath\":\"\",\"Stations\":[{\"StationName\":\"ST01\",\"Combined\":true,\"Channels\":" +
+                        "[{\"ChannelName\":\"C01\",\"Record\":true},{\"ChannelName\":\"C02\",\"Record\":false}]}]}");
+                },
                 (form, device) =>
                 {
-                    var counts = new[] { "ST01:3", "ST02:2", "ST03:4", "ST04:1" };
+                    var counts = new[] { "ST01:3", "ST02:2", "ST03:4", "ST04:1", "ST05:2" };
                     Assert.Equal(counts, StreamManager.Streams.Select(s => s.StationName + ":" + s.ChannelCount));
                     var saved = JArray.Parse(File.ReadAllText(Path.Combine(Gui.NexusDir, "streams.json")));
                     Assert.Equal(counts, saved.Select(s => s["StationName"] + ":" + s["ChannelCount"]));
@@ -92,16 +106,17 @@ namespace SeedLinkGUI.Tests
                     string log = Live.Text(form, "textBoxConsole");
                     Assert.Contains("[ST01] Channel count updated from 2 to 3.", log);
                     Assert.Contains("[ST02] Channel count updated from 5 to 2.", log);
-                    Assert.Contains("[ST03] Probe timed out after 3s. Keeping configured channel count = 4.", log);
+                    Assert.Contains("[ST03] Failed to check channel count: No data within the read timeout.", log);
                     Assert.Contains("[ST04] Probe returned 0; keeping configured channel count = 1.", log);
-                    Assert.Contains("Saved updated configuration after pre-connect probe. Stations=4", log);
-                    Assert.Equal(10, Live.Charts(form).Count);
+                    Assert.Contains("[ST05] Channel count updated from 1 to 2.", log);
+                    Assert.Contains("Saved updated configuration after pre-connect probe. Stations=5", log);
+                    Assert.Equal(12, Live.Charts(form).Count);
                 });
             }
             finally
             {
-                silent.Stop();
                 blank.Stop();
+                long4096.Stop();
             }
         }
 
@@ -284,6 +299,9 @@ namespace SeedLinkGUI.Tests
                 var lastSeen = new Dictionary<string, DateTime>(Gui.Get<Dictionary<string, DateTime>>(form, "_lastSeen"));
                 Gui.Pump(1.2);
                 Assert.Equal(lastSeen, Gui.Get<Dictionary<string, DateTime>>(form, "_lastSeen"));
+                // A record queued before Stop is still handled once its session is gone.
+                form.HandleIncomingRecord(StreamManager.Streams[0], new SeedRecord
+                    { Station = "ST01", Channel = "C01", SPS = 100, StartTime = DateTime.UtcNow, Samples = new float[100], RawBytes = new byte[512] });
 
                 Gui.Get<RadMenuItem>(form, "mnuStartClient").PerformClick();
                 Assert.Equal(2, Live.Sessions(form).Count);
@@ -368,10 +386,10 @@ namespace SeedLinkGUI.Tests
         public static string TempDir() => Path.Combine(Path.GetTempPath(), "nexus-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
         /// <summary>
-        /// A SeedLink server on ip:18000 that answers the handshake, then sends records with a blank
-        /// channel code, four a second for three seconds.
+        /// A SeedLink server on ip:18000 that answers the handshake, then sends the records made by
+        /// record(0), record(1), ..., four a second for three seconds.
         /// </summary>
-        public static TcpListener BlankChannelServer(string ip)
+        public static TcpListener RecordServer(string ip, Func<int, byte[]> record)
         {
             var listener = new TcpListener(IPAddress.Parse(ip), 18000);
             listener.Start();
@@ -390,7 +408,7 @@ namespace SeedLinkGUI.Tests
                         }
                         for (int i = 0; i < 12; i++)
                         {
-                            var packet = Encoding.ASCII.GetBytes("SL000000").Concat(SeedLinkDevice.BuildRecord("ST04", "", DateTime.UtcNow, 100, new int[100])).ToArray();
+                            var packet = Encoding.ASCII.GetBytes("SL000000").Concat(record(i)).ToArray();
                             s.Write(packet, 0, packet.Length);
                             Thread.Sleep(250);
                         }

@@ -120,6 +120,14 @@ namespace SeedLinkGUI.Tests
                     grid.PerformEdit(Item(grid, "S03_Colors").GridItems[0], "Red");
                     grid.PerformEdit(Item(grid, "S03_Record").GridItems[1], "False");
 
+                    // Editing only ST03's meta port keeps the new port and its recording choices.
+                    grid.SelectedGridItem = Item(grid, "S03_MetaPort");
+                    Gui.Within<FormAddStream>(Tool(cfg, "Edit").PerformClick, edit =>
+                    {
+                        Gui.Get<RadTextBox>(edit, "txtMetaPort").Text = "8081";
+                        Assert.Null(Ok(edit));
+                    });
+
                     grid.SelectedGridItem = Item(grid, "S02_Ip");
                     Assert.Contains("delete station “ST02”", Gui.Answered("No", Tool(cfg, "Delete").PerformClick));
                     Assert.Equal("ST02", Item(grid, "S02_Name").Value);
@@ -134,6 +142,7 @@ namespace SeedLinkGUI.Tests
                 var streams = Json<List<StreamInfo>>("streams.json");
                 Assert.Equal(new[] { "ST01:2", "ST03:2" }, streams.Select(s => s.StationName + ":" + s.ChannelCount));
                 Assert.Equal("Red", streams[1].ChannelColors["C01"]);
+                Assert.Equal("8081", streams[1].MetaPort);
                 var backup = Json<BackupSettings.BackupData>("backup.json");
                 Assert.Equal(new[] { "ST01:True,True", "ST03:True,False" },
                     backup.Stations.Select(s => s.StationName + ":" + string.Join(",", s.Channels.Select(c => c.Record))).OrderBy(s => s));
@@ -158,7 +167,7 @@ namespace SeedLinkGUI.Tests
                 {
                     var grid = cfg.gridGeneral;
                     Assert.Same(cfg.pageGeneral, cfg.nexusPages.SelectedPage);
-                    Assert.True(Item(grid, "AppScheme").ReadOnly);
+                    Assert.False(Item(grid, "AppScheme").ReadOnly);
                     Assert.Equal("Light_Dorberen2024", Item(grid, "AppScheme").Value.ToString());
                     foreach (var (name, max, bad, good) in new[] { ("WindowTimeSize", 600, "0", 600), ("ChannelsInView", 20, "21", 2), ("SplitIntervalSeconds", 60, "61", 60) })
                     {
