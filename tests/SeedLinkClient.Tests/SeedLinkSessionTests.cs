@@ -113,7 +113,7 @@ namespace SeedLinkClient.Tests
                 var first = (await accepted).GetStream();
                 first.ReadTimeout = 5000;
                 while (first.Read(new byte[64], 0, 64) > 0) { }
-                session.Stop();
+                (await server.AcceptTcpClientAsync()).Close();
                 Assert.False(await retry);
             }
             finally
