@@ -129,17 +129,7 @@ namespace SeedLinkGUI
         /// </summary>
         public static void ClearStation(string station)
         {
-            if (string.IsNullOrEmpty(station)) return;
-            var toRemove = new List<string>();
-            string prefix = station + "_";
-            foreach (var kv in _colors)
-            {
-                if (kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
-                    && kv.Key.IndexOf('_', prefix.Length) < 0)
-                    toRemove.Add(kv.Key);
-            }
-            for (int i = 0; i < toRemove.Count; i++)
-                _colors.Remove(toRemove[i]);
+            PruneStationKeysNotIn(station, new HashSet<string>());
         }
     }
 }
