@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using SeedLinkClient.MiniSeed;
 
 namespace SeedLinkClient.MiniSEED
 {
@@ -55,10 +54,9 @@ namespace SeedLinkClient.MiniSEED
 
             // Big-endian 16-bit fraction of a second, in units of 100 µs; for example, 5000 means
             // 0.5 s.
-            ushort fracHi = (ushort)(
+            uint fraction = (ushort)(
                 (miniSeedBlock[28] << 8) | miniSeedBlock[29]
             );
-            uint fraction = fracHi;
 
             // if this is a non‑zero fraction and we haven't locked onto tz yet, skip
             if (fraction != 0 && !_sessionStarted[key])

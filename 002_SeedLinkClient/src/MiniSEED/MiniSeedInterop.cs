@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace SeedLinkClient.MiniSeed
+namespace SeedLinkClient.MiniSEED
 {
     internal static class MiniSeedInterop
     {
