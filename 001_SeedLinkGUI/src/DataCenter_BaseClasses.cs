@@ -148,9 +148,6 @@ public class DxPropertyGridHelper
         if ((this._propertyGrid == null) || (changed == null))
             return;
 
-        if ((changed.PropertyType == typeof(string)) && (e.NewValue != null))
-            e.NewValue.ToString();
-
         // Names are compared exactly, so these limits apply to every grid item with that name. The
         // limits are inclusive: 1–600, then 1–20, then 1–60.
         if (changed.Name == "WindowTimeSize")
@@ -192,15 +189,11 @@ public class DxPropertyGridHelper
     private void OnPropertyValueChanged(object sender, PropertyGridItemValueChangedEventArgs e)
     {
         PropertyGridItem item = (PropertyGridItem)e.Item;
-        object oldVal = item.OriginalValue;
-        object newVal = item.Value;
-        var catg = item.Category;
-        var name = item.Name;
 
         // This writes through to the real object on every accepted change. Items without a
         // registered setter are changed only in the grid.
-        if (_itemSetters.TryGetValue(name, out var setter))
-            setter(newVal);
+        if (_itemSetters.TryGetValue(item.Name, out var setter))
+            setter(item.Value);
     }
 
     public static (bool, string) IsValidDoubleInRange(string prop, string value, double minValue, double maxValue)
@@ -332,7 +325,7 @@ public class DxPropertyGridHelper
     {
         // Searches depth first and returns the first item whose name matches. Nested items are
         // searched before the following siblings.
-        foreach (PropertyGridItem item in (System.Collections.ObjectModel.ReadOnlyCollection<PropertyGridItem>)items)
+        foreach (PropertyGridItem item in items)
         {
             if (item.Name == nameToFind)
                 return item;

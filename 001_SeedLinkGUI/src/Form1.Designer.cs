@@ -19,7 +19,7 @@ namespace SeedLinkGUI
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
             this.menuStrip1 = new Telerik.WinControls.UI.RadMenu();
-            this.settingsToolStripMenuItem = new Telerik.WinControls.UI.RadMenuItem();
+            this.mnuSettings = new Telerik.WinControls.UI.RadMenuItem();
             this.mnuStations = new Telerik.WinControls.UI.RadMenuItem();
             this.mnuGeneral = new Telerik.WinControls.UI.RadMenuItem();
             this.mnuAction = new Telerik.WinControls.UI.RadMenuItem();
@@ -49,7 +49,7 @@ namespace SeedLinkGUI
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new Telerik.WinControls.RadItem[] {
-            this.settingsToolStripMenuItem,
+            this.mnuSettings,
             this.mnuAction,
             this.mnuView,
             this.mnuHelp});
@@ -58,19 +58,19 @@ namespace SeedLinkGUI
             this.menuStrip1.Size = new System.Drawing.Size(1232, 20);
             this.menuStrip1.TabIndex = 3;
             // 
-            // settingsToolStripMenuItem
+            // mnuSettings
             // 
-            this.settingsToolStripMenuItem.Items.AddRange(new Telerik.WinControls.RadItem[] {
+            this.mnuSettings.Items.AddRange(new Telerik.WinControls.RadItem[] {
             this.mnuStations,
             this.mnuGeneral});
-            this.settingsToolStripMenuItem.Name = "settingsToolStripMenuItem";
-            this.settingsToolStripMenuItem.Text = "Settings";
+            this.mnuSettings.Name = "mnuSettings";
+            this.mnuSettings.Text = "Settings";
             // 
             // mnuStations
             // 
             this.mnuStations.Name = "mnuStations";
             this.mnuStations.Text = "Station Settings";
-            this.mnuStations.Click += new System.EventHandler(this.configurationToolStripMenuItem_Click);
+            this.mnuStations.Click += new System.EventHandler(this.mnuStations_Click);
             // 
             // mnuGeneral
             // 
@@ -241,7 +241,7 @@ namespace SeedLinkGUI
         #endregion
 
         private Telerik.WinControls.UI.RadMenu menuStrip1;
-        private Telerik.WinControls.UI.RadMenuItem settingsToolStripMenuItem;
+        private Telerik.WinControls.UI.RadMenuItem mnuSettings;
         private Telerik.WinControls.UI.RadMenuItem mnuStations;
         private Telerik.WinControls.UI.RadMenuItem mnuHelp;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanelCharts;

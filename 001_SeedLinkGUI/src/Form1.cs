@@ -112,7 +112,7 @@ namespace SeedLinkGUI
             InitializeComponent();
             Shown += Form1_Shown;
             this.Resize += Form1_Resize;
-            InitilizeLog();
+            InitializeLog();
 
             StreamManager.Load(); // load settings from the INI file
             BackupSettings.Load();  // load the saving (csv/mseed/dxm...) configuration
@@ -124,10 +124,10 @@ namespace SeedLinkGUI
                         BackupSettings.Enabled, BackupSettings.SplitIntervalSeconds,
                         BackupSettings.BackupPath ?? "(not set)");
 
-            InitializaCharts();
+            InitializeCharts();
             InitStatusStripIndicator();
         }
-        private void InitilizeLog()
+        private void InitializeLog()
         {
             try
             {
@@ -149,7 +149,7 @@ namespace SeedLinkGUI
 
         }
 
-        private void InitializaCharts()
+        private void InitializeCharts()
         {
             // === Resize behavior ===
             flowLayoutPanelCharts.FlowDirection = FlowDirection.TopDown;
@@ -677,7 +677,6 @@ namespace SeedLinkGUI
 
                     // Choose color: from stream.ChannelColors or a fallback
                     Color seriesColor = Color.Blue;
-                    string _key = stream.StationName + "_" + ch;
                     // A missing or unparsable color falls back to blue. DisplaySettings stores the
                     // chosen color because HandleIncomingRecord re-reads it on every update.
                     if (stream.ChannelColors?.TryGetValue(ch, out var html) == true)
@@ -686,7 +685,7 @@ namespace SeedLinkGUI
                         catch { }
                     }
                     series.Color = seriesColor;
-                    DisplaySettings.SetColor(_key, seriesColor);
+                    DisplaySettings.SetColor(key, seriesColor);
 
                     chart.Series.Add(series);
 
@@ -742,7 +741,7 @@ namespace SeedLinkGUI
                             // without the leading zero. The channel name must be one letter
                             // followed by digits.
                             int chanNum = int.Parse(record.Channel.Trim().Substring(1));
-                            string chanKey = (chanNum).ToString();
+                            string chanKey = chanNum.ToString();
 
                             if (session.DxmMeta.Calibration.TryGetValue(chanKey, out var cal))
                             {
@@ -812,10 +811,9 @@ namespace SeedLinkGUI
             string key = stream.StationName + "_" + record.Channel.Trim();
             string station = stream.StationName;
             string chName = record.Channel.Trim();
-            string obsKey = station + "_" + chName;
 
-            // NEW status tracking
-            _lastSeen[obsKey] = DateTime.UtcNow;
+            // status tracking
+            _lastSeen[key] = DateTime.UtcNow;
             _stationHadAnyData[station] = true;
 
             if (!_observedChannels.TryGetValue(station, out var set))
@@ -835,9 +833,9 @@ namespace SeedLinkGUI
             // ---------------------------
             // 2. handle SPS change
             // ---------------------------
-            if (!_lastSps.TryGetValue(key, out var lastSps) || lastSps != (int)record.SPS)
+            if (!_lastSps.TryGetValue(key, out var lastSps) || lastSps != record.SPS)
             {
-                _lastSps[key] = (int)record.SPS;
+                _lastSps[key] = record.SPS;
                 buffers[key].Clear();
                 var chart0 = charts[key];
                 chart0.Series["LiveData"].Points.Clear();
@@ -850,7 +848,7 @@ namespace SeedLinkGUI
             // 3. enqueue raw samples
             // ---------------------------
             var buf = buffers[key];
-            int spsLocal = (int)record.SPS;
+            int spsLocal = record.SPS;
 
             int maxChartSamples = BackupSettings.WindowTimeSize * spsLocal;
             TimeSpan sampleInterval = TimeSpan.FromSeconds(1.0 / spsLocal);
@@ -888,9 +886,9 @@ namespace SeedLinkGUI
             // ---------------------------
             // 4. min/max decimation - once per window second (based on X-axis)
             // ---------------------------
-            var buffer = charts[key];
-            var series = buffer.Series["LiveData"];
-            var chartArea = buffer.ChartAreas[0];
+            var chart = charts[key];
+            var series = chart.Series["LiveData"];
+            var chartArea = chart.ChartAreas[0];
 
             // basic styling once per chart refresh is enough
             series.ChartType = SeriesChartType.FastLine;
@@ -900,7 +898,7 @@ namespace SeedLinkGUI
             series.Color = DisplaySettings.GetColor(key);
 
             // --- Estimate plot width in pixels for the CURRENT chart configuration ---
-            double chartWidthPx = buffer.ClientSize.Width;
+            double chartWidthPx = chart.ClientSize.Width;
             double plotFraction = chartArea.Position.Width / 100.0;   // e.g. 0–100
             double innerPlotFraction = chartArea.InnerPlotPosition.Width / 100.0;
 
@@ -996,15 +994,15 @@ namespace SeedLinkGUI
             }
 
             // --- Batch update chart efficiently ---
-            buffer.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)buffer).BeginInit();
+            chart.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)chart).BeginInit();
 
             // Important: ensure X bindings reset
             series.Points.Clear();
             series.Points.DataBindXY(x, y);
 
-            ((System.ComponentModel.ISupportInitialize)buffer).EndInit();
-            buffer.ResumeLayout();
+            ((System.ComponentModel.ISupportInitialize)chart).EndInit();
+            chart.ResumeLayout();
 
             // ---------------------------
             // 6. X window: auto expand or rolling window
@@ -1035,39 +1033,37 @@ namespace SeedLinkGUI
                 chartArea.AxisX.MinorGrid.Interval = 1;
                 chartArea.AxisX.MinorGrid.LineDashStyle = ChartDashStyle.Dot;
                 chartArea.AxisX.MinorGrid.LineColor = Color.LightGray;
-                // area is the same ChartAreas[0] as chartArea. The bands below override the
-                // 1-second spacing just set.
-                var area = buffer.ChartAreas[0];
+                // The bands below override the 1-second spacing just set.
 
                 // This quotient is the window length in whole seconds. 30000 samples at 100 sps is
                 // 300 s, which takes the 1-minute band with a 10 s minor grid. A window of 20 s or
                 // less keeps the 1-second spacing set above.
                 if (window.Length / record.SPS > 1200)
                 {
-                    area.AxisX.IntervalType = DateTimeIntervalType.Minutes;
-                    area.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Minutes;
-                    area.AxisX.MajorGrid.Interval = 2;
-                    area.AxisX.Interval = 2;
+                    chartArea.AxisX.IntervalType = DateTimeIntervalType.Minutes;
+                    chartArea.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Minutes;
+                    chartArea.AxisX.MajorGrid.Interval = 2;
+                    chartArea.AxisX.Interval = 2;
 
                     chartArea.AxisX.MinorGrid.IntervalType = DateTimeIntervalType.Seconds;
                     chartArea.AxisX.MinorGrid.Interval = 30;
                 }
                 else if (window.Length / record.SPS > 200)
                 {
-                    area.AxisX.IntervalType = DateTimeIntervalType.Minutes;
-                    area.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Minutes;
-                    area.AxisX.MajorGrid.Interval = 1;
-                    area.AxisX.Interval = 1;
+                    chartArea.AxisX.IntervalType = DateTimeIntervalType.Minutes;
+                    chartArea.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Minutes;
+                    chartArea.AxisX.MajorGrid.Interval = 1;
+                    chartArea.AxisX.Interval = 1;
 
                     chartArea.AxisX.MinorGrid.IntervalType = DateTimeIntervalType.Seconds;
                     chartArea.AxisX.MinorGrid.Interval = 10;
                 }
                 else if (window.Length / record.SPS > 20)
                 {
-                    area.AxisX.IntervalType = DateTimeIntervalType.Seconds;
-                    area.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Seconds;
-                    area.AxisX.MajorGrid.Interval = 10;
-                    area.AxisX.Interval = 10;
+                    chartArea.AxisX.IntervalType = DateTimeIntervalType.Seconds;
+                    chartArea.AxisX.MajorGrid.IntervalType = DateTimeIntervalType.Seconds;
+                    chartArea.AxisX.MajorGrid.Interval = 10;
+                    chartArea.AxisX.Interval = 10;
                 }
             }
             // ---------------------------
@@ -1430,7 +1426,7 @@ namespace SeedLinkGUI
 
             }
         }
-        private void configurationToolStripMenuItem_Click(object sender, EventArgs e)
+        private void mnuStations_Click(object sender, EventArgs e)
         {
             saveSettings(1);
         }
@@ -1931,7 +1927,7 @@ namespace SeedLinkGUI
             int live = CountLiveChannels();
 
             // Refresh tracking states first
-            UpdateStationStates();   // NEW: log changes Connected/Disconnected
+            UpdateStationStates();   // logs changes Connected/Disconnected
 
             bool anyAlive = alive > 0;
             // LED colour
@@ -2192,7 +2188,7 @@ namespace SeedLinkGUI
                 FormBorderStyle = FormBorderStyle.FixedToolWindow,
                 Text = "About",
             };
-            aboutBox.lbl_dll.Visible = false;
+            aboutBox.lblLoading.Visible = false;
 
             // Same splash, opened from the menu: closable at any time.
             aboutBox.EnableClosing();

@@ -37,10 +37,10 @@ namespace SeedLinkGUI
         private CommandBarButton btnDeleteStation;
         private CommandBarButton btnExpandCollapse;
         private IContainer components;
-        private RadPanel printFooter;
+        private RadPanel panelFooter;
         private RadButton btnCancel;
-        private RadButton btnGenerate;
-        public RadPropertyGrid gridPrint;
+        private RadButton btnSave;
+        public RadPropertyGrid gridStations;
         public RadPageView nexusPages;
         public RadPageViewPage pageGeneral;
         public RadPageViewPage pageStations;
@@ -60,7 +60,7 @@ namespace SeedLinkGUI
 
             // Anchoring keeps Save and Cancel at the bottom-right corner of the footer when the
             // form is resized.
-            this.btnGenerate.Anchor = AnchorStyles.Right | AnchorStyles.Bottom;
+            this.btnSave.Anchor = AnchorStyles.Right | AnchorStyles.Bottom;
             this.btnCancel.Anchor = AnchorStyles.Right | AnchorStyles.Bottom;
 
             this.ShowInTaskbar = false;
@@ -69,7 +69,7 @@ namespace SeedLinkGUI
             initGrids();
             // Helpers are created after initGrids so the grids already have their event handlers
             // when the first bind runs.
-            _helper = new DxPropertyGridHelper(gridPrint);
+            _helper = new DxPropertyGridHelper(gridStations);
             _generalHelper = new DxPropertyGridHelper(gridGeneral);
 
             // The dialog edits these objects and SaveBackToFiles hands them back on Save; the null
@@ -79,7 +79,7 @@ namespace SeedLinkGUI
             if (_cfgStreams == null) _cfgStreams = new List<StreamInfo>();
             if (_cfgBackUp == null) _cfgBackUp = new BackupSettings.BackupData();
 
-            BindStreamsToPropertyGrid(gridPrint, _helper);
+            BindStreamsToPropertyGrid(gridStations, _helper);
             BindStreamsToPropertyGeneralGrid(gridGeneral, _generalHelper);
         }
         private void SetPageViewPages()
@@ -95,23 +95,23 @@ namespace SeedLinkGUI
         private void initGrids()
         {
             #region Stations grid
-            gridPrint.ItemIndent = 20;
-            gridPrint.HelpVisible = true;
-            gridPrint.ToolbarVisible = true;
+            gridStations.ItemIndent = 20;
+            gridStations.HelpVisible = true;
+            gridStations.ToolbarVisible = true;
 
             // Any edit or value change in the stations grid counts as unsaved.
-            gridPrint.Edited += (s, e) => { _dirty = true; };
-            gridPrint.ValueChanged += (s, e) => { _dirty = true; };
-            gridPrint.SelectedGridItemChanged += OnSelectedGridItemChanged;
+            gridStations.Edited += (s, e) => { _dirty = true; };
+            gridStations.ValueChanged += (s, e) => { _dirty = true; };
+            gridStations.SelectedGridItemChanged += OnSelectedGridItemChanged;
 
-            this.gridPrint.ContextMenuOpening += (s, e) =>
+            this.gridStations.ContextMenuOpening += (s, e) =>
             {
                 // Cancels the grid's built-in context menu so that only mnuStations appears,
                 // opened from MouseDown below.
                 e.Cancel = true;
             };
 
-            gridPrint.MouseDown += (s, e) =>
+            gridStations.MouseDown += (s, e) =>
             {
                 if (e.Button != MouseButtons.Right)
                     return;
@@ -324,8 +324,8 @@ namespace SeedLinkGUI
             dxHelper.ApplyStoreToGrid();
             // Removing the handler before adding it keeps one subscription when this method runs
             // more than once.
-            propGrid.EditorRequired -= RadPropertyGrid1_EditorRequired;
-            propGrid.EditorRequired += RadPropertyGrid1_EditorRequired;
+            propGrid.EditorRequired -= gridGeneral_EditorRequired;
+            propGrid.EditorRequired += gridGeneral_EditorRequired;
             _dirty = false;
         }
         private void CreatePropertyGridToolbarElements()
@@ -352,7 +352,7 @@ namespace SeedLinkGUI
             btnExpandCollapse.ToolTipText = "Expand All";
             btnExpandCollapse.Image = Properties.Resources.Expand_32;
             btnExpandCollapse.Click += BtnExpandCollapse_Click;
-            var toolbar = gridPrint.PropertyGridElement.ToolbarElement;
+            var toolbar = gridStations.PropertyGridElement.ToolbarElement;
             // Removes the grid's built-in toolbar items so that only the station commands remain.
             toolbar.Children.Clear();
             toolbar.Children.Add(btnExpandCollapse);
@@ -368,7 +368,7 @@ namespace SeedLinkGUI
         {
             if (!_propertyGridExpanded)
             {
-                this.gridPrint.ExpandAllGridItems();
+                this.gridStations.ExpandAllGridItems();
 
                 // update UI
                 this.btnExpandCollapse.Image = Properties.Resources.Collapse_32;
@@ -377,7 +377,7 @@ namespace SeedLinkGUI
             }
             else
             {
-                this.gridPrint.CollapseAllGridItems();
+                this.gridStations.CollapseAllGridItems();
                 // update UI
                 this.btnExpandCollapse.Image = Properties.Resources.Expand_32;
                 this.btnExpandCollapse.ToolTipText = "Expand All";
@@ -720,7 +720,7 @@ namespace SeedLinkGUI
         }
         /// <summary>
         /// Streams are written first; if any step throws, the later ones do not run, and
-        /// btnGenerate_Click reports the error and keeps the dialog open.
+        /// btnSave_Click reports the error and keeps the dialog open.
         /// </summary>
         private void SaveBackToFiles()
         {
@@ -829,7 +829,7 @@ namespace SeedLinkGUI
                 s.Combined = value;
             }
         }
-        private void btnGenerate_Click(object sender, EventArgs e)
+        private void btnSave_Click(object sender, EventArgs e)
         {
             // Forced to true so the save below always runs, even when nothing was edited.
             _dirty = true;
@@ -856,7 +856,7 @@ namespace SeedLinkGUI
             // FormClosing, and so the unsaved-changes prompt, a second time under Mono.
             Close();
         }
-        private void RadPropertyGrid1_EditorRequired(object sender, PropertyGridEditorRequiredEventArgs e)
+        private void gridGeneral_EditorRequired(object sender, PropertyGridEditorRequiredEventArgs e)
         {
             var pgItem = e.Item as PropertyGridItem;
             if (pgItem == null) return;
@@ -881,7 +881,7 @@ namespace SeedLinkGUI
                     _cfgStreams.Add(frm.NewStream);
                     this.reCreateBackupEntry(frm.NewStream.StationName, frm.NewStream.ChannelCount);
                     // _dirty is set after the rebind because binding clears it.
-                    BindStreamsToPropertyGrid(gridPrint, _helper);
+                    BindStreamsToPropertyGrid(gridStations, _helper);
                     _mainForm.StreamsChanged = true;
                     _dirty = true;
                 }
@@ -906,11 +906,10 @@ namespace SeedLinkGUI
                 frm.Text = "Edit Stream";
                 if (frm.ShowDialog(this) == DialogResult.OK)
                 {
-                    var newStream = workingClone;
-                    bool nameChanged = !string.Equals(stream.StationName, newStream.StationName, StringComparison.Ordinal);
-                    bool ipChanged = !string.Equals(stream.IpAddress, newStream.IpAddress, StringComparison.Ordinal);
-                    bool chCountChanged = stream.ChannelCount != newStream.ChannelCount;
-                    bool metaPortChanged = !string.Equals(stream.MetaPort, newStream.MetaPort, StringComparison.Ordinal);
+                    bool nameChanged = !string.Equals(stream.StationName, workingClone.StationName, StringComparison.Ordinal);
+                    bool ipChanged = !string.Equals(stream.IpAddress, workingClone.IpAddress, StringComparison.Ordinal);
+                    bool chCountChanged = stream.ChannelCount != workingClone.ChannelCount;
+                    bool metaPortChanged = !string.Equals(stream.MetaPort, workingClone.MetaPort, StringComparison.Ordinal);
 
                     // A change to name, IP or channel count is copied back here, and a change to
                     // the meta port alone below; otherwise the listed stream is left as it was.
@@ -920,28 +919,28 @@ namespace SeedLinkGUI
                         // overwrite that name. It is then rebuilt with Combined = true and all
                         // channels recording, so earlier Combined and record choices for this
                         // station are reset.
-                        _mainForm.SetColorsFromPalette(newStream, false);
+                        _mainForm.SetColorsFromPalette(workingClone, false);
 
                         // Remove backup entries under ORIGINAL name
                         _cfgBackUp.Stations.RemoveAll(s =>
                             string.Equals(s.StationName, stream.StationName, StringComparison.OrdinalIgnoreCase));
 
                         // Persist staged changes into the live item
-                        _cfgStreams[gSelectedStationIndex].CopyFrom(newStream);
+                        _cfgStreams[gSelectedStationIndex].CopyFrom(workingClone);
 
                         // Recreate backup with NEW name/count
-                        reCreateBackupEntry(newStream.StationName, newStream.ChannelCount);
+                        reCreateBackupEntry(workingClone.StationName, workingClone.ChannelCount);
 
                         // The rebind clears _dirty, so the flag is set again afterwards.
-                        BindStreamsToPropertyGrid(gridPrint, _helper);
+                        BindStreamsToPropertyGrid(gridStations, _helper);
                         _dirty = true;
                         _mainForm.StreamsChanged = true;
                     }
                     else if (metaPortChanged)
                     {
                         // The recording entry is kept, since the station and its channels are the same.
-                        _cfgStreams[gSelectedStationIndex].CopyFrom(newStream);
-                        BindStreamsToPropertyGrid(gridPrint, _helper);
+                        _cfgStreams[gSelectedStationIndex].CopyFrom(workingClone);
+                        BindStreamsToPropertyGrid(gridStations, _helper);
                         _dirty = true;
                         _mainForm.StreamsChanged = true;
                     }
@@ -972,7 +971,7 @@ namespace SeedLinkGUI
 
                 // The rebind renumbers the remaining stations and clears _dirty, which is then set
                 // again.
-                BindStreamsToPropertyGrid(gridPrint, _helper);
+                BindStreamsToPropertyGrid(gridStations, _helper);
                 _dirty = true;
                 _mainForm.StreamsChanged = true;
             }
@@ -998,10 +997,10 @@ namespace SeedLinkGUI
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.printFooter = new Telerik.WinControls.UI.RadPanel();
+            this.panelFooter = new Telerik.WinControls.UI.RadPanel();
             this.btnCancel = new Telerik.WinControls.UI.RadButton();
-            this.btnGenerate = new Telerik.WinControls.UI.RadButton();
-            this.gridPrint = new Telerik.WinControls.UI.RadPropertyGrid();
+            this.btnSave = new Telerik.WinControls.UI.RadButton();
+            this.gridStations = new Telerik.WinControls.UI.RadPropertyGrid();
             this.nexusPages = new Telerik.WinControls.UI.RadPageView();
             this.pageGeneral = new Telerik.WinControls.UI.RadPageViewPage();
             this.gridGeneral = new Telerik.WinControls.UI.RadPropertyGrid();
@@ -1011,11 +1010,11 @@ namespace SeedLinkGUI
             this.mnuEditStation = new Telerik.WinControls.UI.RadMenuItem();
             this.mnuStationsSep1 = new Telerik.WinControls.UI.RadMenuSeparatorItem();
             this.mnuDeleteStation = new Telerik.WinControls.UI.RadMenuItem();
-            ((System.ComponentModel.ISupportInitialize)(this.printFooter)).BeginInit();
-            this.printFooter.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.panelFooter)).BeginInit();
+            this.panelFooter.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.btnCancel)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.btnGenerate)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.gridPrint)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.btnSave)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridStations)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.nexusPages)).BeginInit();
             this.nexusPages.SuspendLayout();
             this.pageGeneral.SuspendLayout();
@@ -1024,15 +1023,15 @@ namespace SeedLinkGUI
             ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
             this.SuspendLayout();
             // 
-            // printFooter
+            // panelFooter
             // 
-            this.printFooter.Controls.Add(this.btnCancel);
-            this.printFooter.Controls.Add(this.btnGenerate);
-            this.printFooter.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.printFooter.Location = new System.Drawing.Point(0, 627);
-            this.printFooter.Name = "printFooter";
-            this.printFooter.Size = new System.Drawing.Size(500, 43);
-            this.printFooter.TabIndex = 9;
+            this.panelFooter.Controls.Add(this.btnCancel);
+            this.panelFooter.Controls.Add(this.btnSave);
+            this.panelFooter.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.panelFooter.Location = new System.Drawing.Point(0, 627);
+            this.panelFooter.Name = "panelFooter";
+            this.panelFooter.Size = new System.Drawing.Size(500, 43);
+            this.panelFooter.TabIndex = 9;
             // 
             // btnCancel
             // 
@@ -1043,22 +1042,22 @@ namespace SeedLinkGUI
             this.btnCancel.Text = "Cancel";
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
-            // btnGenerate
+            // btnSave
             // 
-            this.btnGenerate.Location = new System.Drawing.Point(245, 11);
-            this.btnGenerate.Name = "btnGenerate";
-            this.btnGenerate.Size = new System.Drawing.Size(110, 24);
-            this.btnGenerate.TabIndex = 0;
-            this.btnGenerate.Text = "Save";
-            this.btnGenerate.Click += new System.EventHandler(this.btnGenerate_Click);
+            this.btnSave.Location = new System.Drawing.Point(245, 11);
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Size = new System.Drawing.Size(110, 24);
+            this.btnSave.TabIndex = 0;
+            this.btnSave.Text = "Save";
+            this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
             // 
-            // gridPrint
+            // gridStations
             // 
-            this.gridPrint.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.gridPrint.Location = new System.Drawing.Point(0, 0);
-            this.gridPrint.Name = "gridPrint";
-            this.gridPrint.Size = new System.Drawing.Size(479, 579);
-            this.gridPrint.TabIndex = 10;
+            this.gridStations.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.gridStations.Location = new System.Drawing.Point(0, 0);
+            this.gridStations.Name = "gridStations";
+            this.gridStations.Size = new System.Drawing.Size(479, 579);
+            this.gridStations.TabIndex = 10;
             // 
             // nexusPages
             // 
@@ -1090,7 +1089,7 @@ namespace SeedLinkGUI
             // 
             // pageStations
             // 
-            this.pageStations.Controls.Add(this.gridPrint);
+            this.pageStations.Controls.Add(this.gridStations);
             this.pageStations.ItemSize = new System.Drawing.SizeF(95F, 28F);
             this.pageStations.Location = new System.Drawing.Point(10, 37);
             this.pageStations.Name = "pageStations";
@@ -1134,18 +1133,18 @@ namespace SeedLinkGUI
             this.ClientSize = new System.Drawing.Size(500, 670);
             this.ControlBox = false;
             this.Controls.Add(this.nexusPages);
-            this.Controls.Add(this.printFooter);
+            this.Controls.Add(this.panelFooter);
             this.Name = "NexusConfig";
             // 
             // 
             // 
             this.RootElement.ApplyShapeToControl = true;
             this.Text = "Nexus Configuration";
-            ((System.ComponentModel.ISupportInitialize)(this.printFooter)).EndInit();
-            this.printFooter.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.panelFooter)).EndInit();
+            this.panelFooter.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.btnCancel)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.btnGenerate)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.gridPrint)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.btnSave)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridStations)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.nexusPages)).EndInit();
             this.nexusPages.ResumeLayout(false);
             this.pageGeneral.ResumeLayout(false);

@@ -13,7 +13,7 @@ namespace SeedLinkGUI
         /// then.
         /// </summary>
         private bool canClose = false;
-        public Label lbl_dll { get; private set; }
+        public Label lblLoading { get; private set; }
         public SplashForm()
         {
             InitializeComponent();
@@ -43,23 +43,23 @@ namespace SeedLinkGUI
             // Centred horizontally; the vertical position is set from the form height minus 7.25
             // label heights. Sizes come from AutoSize, which is already applied when Text and Font
             // are set.
-            versionLabel.Location = new Point(pic.Width / 2 - versionLabel.Width / 2, this.Height - (int)((float)versionLabel.Height * 7.25));
+            versionLabel.Location = new Point(pic.Width / 2 - versionLabel.Width / 2, this.Height - (int)(versionLabel.Height * 7.25));
 
 
-            lbl_dll = new Label();
-            lbl_dll.Text = "Loading";
-            lbl_dll.AutoSize = true;
-            lbl_dll.TextAlign = ContentAlignment.MiddleCenter;
-            lbl_dll.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            lblLoading = new Label();
+            lblLoading.Text = "Loading";
+            lblLoading.AutoSize = true;
+            lblLoading.TextAlign = ContentAlignment.MiddleCenter;
+            lblLoading.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
 
-            lbl_dll.BackColor = Color.Transparent;
-            lbl_dll.ForeColor = Color.White;
-            lbl_dll.Font = new Font("Arial", 10);
+            lblLoading.BackColor = Color.Transparent;
+            lblLoading.ForeColor = Color.White;
+            lblLoading.Font = new Font("Arial", 10);
 
-            pic.Controls.Add(lbl_dll);
+            pic.Controls.Add(lblLoading);
 
             // Placed 4 pixels below the version label and centred the same way.
-            lbl_dll.Location = new Point(pic.Width / 2 - lbl_dll.Width / 2, versionLabel.Location.Y + versionLabel.Height + 4);
+            lblLoading.Location = new Point(pic.Width / 2 - lblLoading.Width / 2, versionLabel.Location.Y + versionLabel.Height + 4);
 
 
             // The picture fills the form and receives the clicks, so the handler is attached to it

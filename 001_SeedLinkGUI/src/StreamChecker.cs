@@ -15,7 +15,7 @@ namespace SeedLinkGUI
         /// distinct channel codes arrive within readTimeoutSec seconds. Handshake and stream
         /// failures are thrown to the caller.
         /// </summary>
-        public static async Task<int> CheckStreamAsync4(string ipAddress, string station, int port = 18000, int readTimeoutSec = 2)
+        public static async Task<int> CheckStreamAsync(string ipAddress, string station, int port = 18000, int readTimeoutSec = 2)
         {
             var channels = new HashSet<string>(StringComparer.Ordinal);
             int timeoutMs = readTimeoutSec * 1000;
@@ -68,9 +68,9 @@ namespace SeedLinkGUI
 
                         // Takes the 3 bytes at offset 15 as the channel code; trimming drops
                         // padding, and blank codes are not counted.
-                        string netSta = Encoding.ASCII.GetString(record512, 15, 3).Trim();
-                        if (!string.IsNullOrEmpty(netSta))
-                            channels.Add(netSta);
+                        string channelCode = Encoding.ASCII.GetString(record512, 15, 3).Trim();
+                        if (!string.IsNullOrEmpty(channelCode))
+                            channels.Add(channelCode);
 
                         // Keeps the stream aligned on the next 8-byte header when records are
                         // longer than 512 bytes.
@@ -190,7 +190,7 @@ namespace SeedLinkGUI
             // Fixed SeedLink port 18000 and a 1-second window. The probe ends only at the first
             // record read after the window, up to one record interval later, so the window plus
             // that interval must stay inside the caller's 3 s wait.
-            int channelCount = await StreamChecker.CheckStreamAsync4( ipAddress, stationName, 18000, 1);
+            int channelCount = await StreamChecker.CheckStreamAsync( ipAddress, stationName, 18000, 1);
             return channelCount;
         }
     }

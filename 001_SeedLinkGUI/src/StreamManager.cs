@@ -54,11 +54,11 @@ namespace SeedLinkGUI
 
             public static void Load()
             {
-                string net = dxHelper.Dir_NexusApp();
-                string Path__ = System.IO.Path.Combine(net, "streams.json");
-                if (!File.Exists(Path__)) return;
+                string appDir = dxHelper.Dir_NexusApp();
+                string filePath = System.IO.Path.Combine(appDir, "streams.json");
+                if (!File.Exists(filePath)) return;
 
-                string json = File.ReadAllText(Path__);
+                string json = File.ReadAllText(filePath);
                 // A file containing just "null" deserializes to null and is treated as an empty
                 // list.
                 var loaded = JsonConvert.DeserializeObject<List<StreamInfo>>(json) ?? new List<StreamInfo>();
@@ -119,9 +119,9 @@ namespace SeedLinkGUI
                 // thread replaces it.
                 var snapshot = GetSnapshot();
                 string json = JsonConvert.SerializeObject(snapshot, Newtonsoft.Json.Formatting.Indented);
-                string net = dxHelper.Dir_NexusApp();
-                string Path__ = System.IO.Path.Combine(net, "streams.json");
-                File.WriteAllText(Path__, json);
+                string appDir = dxHelper.Dir_NexusApp();
+                string filePath = System.IO.Path.Combine(appDir, "streams.json");
+                File.WriteAllText(filePath, json);
             }
 
         }

@@ -201,7 +201,6 @@ namespace Telerik.WinControls.UI
             }
             if (newValue is string text && item.PropertyType != typeof(string))
                 newValue = item.Descriptor.BaseConverter.ConvertFromString(text);
-            item.OriginalValue = item.Value;
             item.Value = newValue;
             PropertyValueChanged?.Invoke(this, new PropertyGridItemValueChangedEventArgs(item));
             Edited?.Invoke(this, new RadPropertyGridEventArgs(item));

@@ -114,7 +114,6 @@ namespace Telerik.WinControls.UI
             _pd = pd;
             var attrs = storeItem != null ? storeItem.Attributes.ToArray() : pd.Attributes.Cast<Attribute>().ToArray();
             Descriptor = new ItemDescriptor(this, attrs);
-            OriginalValue = Value;
             if (parent == null)
                 BuildChildren(null);
         }
@@ -129,7 +128,6 @@ namespace Telerik.WinControls.UI
         public string Description => StoreItem?.Description ?? _pd.Description;
         public Type PropertyType => StoreItem?.PropertyType ?? _pd.PropertyType;
         public bool ReadOnly => StoreItem?.ReadOnly ?? _pd.IsReadOnly;
-        public object OriginalValue { get; internal set; }
         public string ErrorMessage { get; set; }
 
         public object Value

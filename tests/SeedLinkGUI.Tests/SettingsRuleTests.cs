@@ -36,7 +36,7 @@ namespace SeedLinkGUI.Tests
                 Gui.TwoStations(1);
                 using (var cfg = new NexusConfig(null))
                 {
-                    var grid = cfg.gridPrint;
+                    var grid = cfg.gridStations;
                     Assert.Equal(1, Rule("ExtractStationIndexForStationGrid", Item(grid, "S02_MetaPort")));
                     Assert.Equal(0, Rule("ExtractStationIndexForStationGrid", Item(grid, "S01_Record").GridItems[2]));
                     Assert.Equal(-1, Rule("ExtractStationIndexForStationGrid", Item(cfg.gridGeneral, "WindowTimeSize")));
@@ -93,14 +93,14 @@ namespace SeedLinkGUI.Tests
                 using (var cfg = new NexusConfig(null))
                 {
                     cfg.Show();
-                    cfg.gridPrint.PerformEdit(Item(cfg.gridPrint, "S01_Combined"), "False");
-                    cfg.gridPrint.PerformEdit(Item(cfg.gridPrint, "S01_Colors").GridItems[0], "Red");
+                    cfg.gridStations.PerformEdit(Item(cfg.gridStations, "S01_Combined"), "False");
+                    cfg.gridStations.PerformEdit(Item(cfg.gridStations, "S01_Colors").GridItems[0], "Red");
                     cfg.gridGeneral.PerformEdit(Item(cfg.gridGeneral, "WindowTimeSize"), "30");
                     Assert.True(BackupSettings.Stations[0].Combined);
                     Assert.Empty(StreamManager.Streams[0].ChannelColors);
                     Assert.Equal(20, BackupSettings.WindowTimeSize);
 
-                    Gui.Get<RadButton>(cfg, "btnGenerate").PerformClick();
+                    Gui.Get<RadButton>(cfg, "btnSave").PerformClick();
                     Assert.False(BackupSettings.Stations[0].Combined);
                     Assert.Equal("Red", StreamManager.Streams[0].ChannelColors["C01"]);
                     Assert.Equal(30, BackupSettings.WindowTimeSize);

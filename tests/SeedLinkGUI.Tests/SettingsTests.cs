@@ -19,7 +19,7 @@ namespace SeedLinkGUI.Tests
         private static PropertyGridItem Item(RadPropertyGrid grid, string name) => grid.Items.Single(i => i.Name == name);
 
         private static CommandBarButton Tool(NexusConfig cfg, string tip) =>
-            cfg.gridPrint.PropertyGridElement.ToolbarElement.Children.OfType<CommandBarButton>().Single(b => b.ToolTipText.StartsWith(tip));
+            cfg.gridStations.PropertyGridElement.ToolbarElement.Children.OfType<CommandBarButton>().Single(b => b.ToolTipText.StartsWith(tip));
 
         /// <summary>The point over the row of the named item or group, or null when no such row shows.</summary>
         private static Point? Row(RadPropertyGrid grid, string name) =>
@@ -69,7 +69,7 @@ namespace SeedLinkGUI.Tests
                 device.Stations["ST03"] = 2;
                 Gui.Within<NexusConfig>(() => Gui.Get<RadMenuItem>(form, "mnuStations").PerformClick(), cfg =>
                 {
-                    var grid = cfg.gridPrint;
+                    var grid = cfg.gridStations;
                     Assert.Same(cfg.pageStations, cfg.nexusPages.SelectedPage);
                     Assert.Equal(new[] { "Name", "IP Address", "Meta Port", "Channel Count", "Channel Colors", "Combined Channels Recording", "Channel to Record" },
                         grid.Items.Where(i => i.Category == "Station 01: [ST01]").Select(i => i.Label));
@@ -136,7 +136,7 @@ namespace SeedLinkGUI.Tests
 
                     Assert.Contains("unsaved changes", Gui.Answered("No", Gui.Get<RadButton>(cfg, "btnCancel").PerformClick));
                     Assert.True(cfg.Visible);
-                    Gui.Get<RadButton>(cfg, "btnGenerate").PerformClick();
+                    Gui.Get<RadButton>(cfg, "btnSave").PerformClick();
                 });
 
                 var streams = Json<List<StreamInfo>>("streams.json");
@@ -186,7 +186,7 @@ namespace SeedLinkGUI.Tests
                     Assert.Null(Browse(grid, folder));
                     Assert.Equal(folder, Item(grid, "BackupPath").Value);
                     Assert.Equal(20, BackupSettings.WindowTimeSize);
-                    Gui.Get<RadButton>(cfg, "btnGenerate").PerformClick();
+                    Gui.Get<RadButton>(cfg, "btnSave").PerformClick();
                 });
 
                 var saved = Json<BackupSettings.BackupData>("backup.json");

@@ -144,7 +144,7 @@ namespace SeedLinkGUI.Tests
                     Gui.Get<RadMenuItem>(form, "mnuAbout").PerformClick();
                     var about = Application.OpenForms.OfType<SplashForm>().Single();
                     Assert.Equal("About", about.Text);
-                    Assert.False(about.lbl_dll.Visible);
+                    Assert.False(about.lblLoading.Visible);
                     Gui.Call(about, "SplashPictureBox_Click", about.Controls[0], EventArgs.Empty);
                     Assert.True(Gui.Pump(() => !Application.OpenForms.OfType<SplashForm>().Any(), 2));
                 }
